@@ -11,12 +11,12 @@ namespace LiteHost
     /// <summary>
     /// Stores successful proxies.
     /// </summary>
-    public ProxyChain successChain;
+    public ProxyList successChain;
 
         /// <summary>
     /// Stores failed proxies.
     /// </summary>
-    public ProxyChain failChain;
+    public ProxyList failChain;
                
         /// <summary>
     /// Proxies that will be used for proxy chaining.
@@ -37,8 +37,8 @@ namespace LiteHost
         public ProxySocket(AddressFamily addressFamily, SocketType socketType, ProtocolType protocolType)
         {
             sock = new Socket(addressFamily, socketType, protocolType);
-            successChain = new ProxyChain();
-            failChain = new ProxyChain();
+            successChain = new ProxyList();
+            failChain = new ProxyList();
         }
 
         public void Connect(string strIP, int nPort, ref string strLog)

@@ -125,7 +125,7 @@ namespace ProxyAnalyzer {
 				}
 			}
 		}
-		private bool bReanalyze {
+		private bool Reanalyze {
 			get { return bReanalyze; }
 			set {
 				bReanalyze = value;
@@ -232,7 +232,7 @@ namespace ProxyAnalyzer {
 		string ExportFile = Settings.GetValue("Export file", "RunningProxies.xml");
 		int nAnalyzeMinuteCount = 
 			Settings.GetValue("Analyze minute count", 1200000);
-		bool Reanalyze = Settings.GetValue("Reanalyze", false);
+		bool bReanalyze = Settings.GetValue("Reanalyze", false);
 
 		private int nUpdateProxyCount = 
 			Settings.GetValue("Update proxy count", 20);
@@ -1094,8 +1094,9 @@ namespace ProxyAnalyzer {
 		
 		private void Continue() {
 			StopThreads = false;
-			// Setting ThreadCount starts or resumes the naming and verify workers before Analyze
-			// fills the queues.
+			// Analyze fills the queues first; setting ThreadCount then starts or resumes the naming
+			// and verify workers, which end once their queue is empty.
+			Analyze();
 			ThreadCount = Settings.GetValue("Threads count", 20);
 			UpdateMinuteCount = Settings.GetValue("Update minute count", 20);
 			AnalyzeMinuteCount = Settings.GetValue("Analyze minute count", 20);
@@ -1104,7 +1105,6 @@ namespace ProxyAnalyzer {
 			// The export timer is started here so that working proxies are written out every
 			// UpdateMinuteCount minutes.
 			timerExport.Start();
-			Analyze();
 		}
 
 		private void Pause() {
@@ -1458,7 +1458,8 @@ namespace ProxyAnalyzer {
 		}
 
 		private void timerAnalyze_Tick(object sender, System.EventArgs e) {
-			Analyze();
+			// The timed pass fills the queues and starts workers the same way as Run.
+			Continue();
 		}
 
 		private void Analyze() {

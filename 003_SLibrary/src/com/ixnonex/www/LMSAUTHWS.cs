@@ -12,7 +12,13 @@ namespace SLibrary.com.ixnonex.www {
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(object[]))]
     public class LMSAUTHWS : System.Web.Services.Protocols.SoapHttpClientProtocol {
         public LMSAUTHWS() {
-            this.Url = "http://www.ixnonex.example/lms/lmswebservice/LMSAuthWS.asmx";
+            string urlSetting = System.Configuration.ConfigurationManager.AppSettings["SLibrary.com.ixnonex.www.LMSAUTHWS"];
+            if ((urlSetting != null)) {
+                this.Url = urlSetting;
+            }
+            else {
+                this.Url = "http://www.ixnonex.example/lms/lmswebservice/LMSAuthWS.asmx";
+            }
         }
 
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://www.ixnonex.example/LMS/LMSWebService/AuthenticateUserLicense", RequestNamespace="http://www.ixnonex.example/LMS/LMSWebService/", ResponseNamespace="http://www.ixnonex.example/LMS/LMSWebService/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
