@@ -119,8 +119,7 @@ namespace LiteHost
                     socket.Connect(strLocal, CheckAnonymousPort, ref strLog);
                     if (!socket.sock.Connected)
                         return false;
-                    SetTimeOuts(socket.sock);
-                    // The listener sends back the address that it saw.
+                    // The listener sends back the address that it saw; Command has set the time-outs.
                     byte[] buffer = new byte[64];
                     string strSeen = Encoding.ASCII.GetString(buffer, 0, socket.sock.Receive(buffer));
                     Anonymous = (strSeen != strLocal);
@@ -131,7 +130,6 @@ namespace LiteHost
                 socket.Connect(CheckNonAnonymousAddress, CheckNonAnonymousPort, ref strLog);
                 if (!socket.sock.Connected)
                     return false;
-                SetTimeOuts(socket.sock);
                 Send(socket.sock, "GET / HTTP/1.0\r\nHost: " + CheckNonAnonymousAddress + "\r\n\r\n");
                 int nReceived = socket.sock.Receive(new byte[1024]);
                 Log(ref strLog, "(Check) Received " + nReceived + " bytes");
