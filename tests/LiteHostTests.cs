@@ -121,6 +121,7 @@ public class LiteHostTests
         Assert.Equal(-1, loaded.Find(new ProxyItem { IP = "host.example", Port = 80 }));
 
         loaded.Load(strXml + ".missing", false, 0);
+        loaded.Import(strText + ".missing", false, 0);
         Assert.Equal(2, loaded.Count);
 
         string[] many = new string[ProxyList.TrialMaximum + 5];

@@ -32,10 +32,13 @@ namespace LiteHost
         }
 
         /// <summary>
-        /// Reads a text list, one "address:port" a line; lines that do not parse are skipped.
+        /// Reads a text list, one "address:port" a line; lines that do not parse are skipped. A
+        /// missing file, such as a success-once list not yet written, loads nothing.
         /// </summary>
         public void Import(string strFile, bool bTrial, int nCount)
         {
+            if (!File.Exists(strFile))
+                return;
             int nAdded = 0;
             foreach (string strLine in File.ReadAllLines(strFile))
             {
