@@ -14,7 +14,7 @@ using SLibrary;
 // ProxiesForm as a user drives it, against the local peers of ../shared/JOBS.md.
 public class ProxiesFormTests : IDisposable
 {
-    static readonly string[] Peers = { "127.0.0.1:3128:-", "127.0.0.1:1080:-", "127.0.0.1:1080:S4", "127.0.0.1:1:H", "proxy.example.com:3128:H" };
+    static readonly string[] Peers = { "127.0.0.1:3128:-", "127.0.0.1:1080:-", "127.0.0.1:1080:S4", "127.0.0.1:1:-", "proxy.example.com:3128:H" };
     string strExport = Path.GetTempFileName(), strSuccessOnce = Path.GetTempFileName() + ".xml";
 
     public ProxiesFormTests()
@@ -94,14 +94,19 @@ public class ProxiesFormTests : IDisposable
     }
 
     [Fact]
-    public void OpenAddsATextListUpToTheTrialMaximum()
+    public void OpenReadsAnXmlListThenAddsATextListUpToTheTrialMaximum()
     {
         ProxiesForm form = Ui.Start();
-        string strList = Path.GetTempFileName() + ".txt";
+        string strXml = Path.GetTempFileName() + ".xml", strList = Path.GetTempFileName() + ".txt";
+        new ProxyList { new ProxyItem { IP = "10.0.1.1", Port = 80 }, new ProxyItem { IP = "10.0.1.2", Port = 81 } }.Save(strXml);
         File.WriteAllLines(strList, Enumerable.Range(1, 12).Select(i => "10.0.0." + i + ":80").ToArray());
+        Ui.Run(() => Ui.Call(form, "Open"), null, strXml);
+        Assert.Equal(new[] { "10.0.1.1", "10.0.1.2" }, Ui.Column(form, 0));
+
         Ui.Run(() => Ui.Call(form, "Open"), null, strList);
         Assert.Equal(ProxyList.TrialMaximum, form.ProxyList.Count);
-        Assert.Equal(ProxyList.TrialMaximum, Ui.Rows(form).Items.Count);
+        Assert.Equal(form.ProxyList, Ui.Rows(form).Items.Cast<ListViewItem>().Select(i => (ProxyItem)i.Tag));
+        Assert.All(form.ProxyList, p => Assert.Equal(p.IP, ((ListViewItem)p.Tag).Text));
     }
 
     [Fact]
@@ -179,12 +184,21 @@ public class ProxiesFormTests : IDisposable
     }
 
     [Fact]
+    public void AnonymityCheckChosenBeforeTheStartListensFromTheStart()
+    {
+        Settings.SetValue("Local address and port", true);
+        ProxiesForm form = Ui.Start("127.0.0.1:3128:-", "127.0.0.1:1080:-");
+        Ui.Analyze(form);
+        Assert.Equal(new[] { "no", "yes" }, Ui.Column(form, 4));
+    }
+
+    [Fact]
     public void RunChecksEveryRowAndShowsTheSelectedLog()
     {
         ProxiesForm form = Ui.Start(Peers);
         Ui.Analyze(form);
         Assert.Equal(new[] { 0, 0, 0, 1, 1 }, Ui.Rows(form).Items.Cast<ListViewItem>().Select(i => i.ImageIndex));
-        Assert.Equal(new[] { "H", "S5", "S4", "H", "H" }, Ui.Column(form, 3));
+        Assert.Equal(new[] { "H", "S5", "S4", "-", "H" }, Ui.Column(form, 3));
         Assert.Equal(new[] { "no", "no", "no", "-", "-" }, Ui.Column(form, 4));
         Assert.Equal(new[] { "1", "1", "1", "0", "0" }, Ui.Column(form, 7));
         Assert.Equal(new[] { "0", "0", "0", "1", "1" }, Ui.Column(form, 8));
@@ -248,13 +262,21 @@ public class ProxiesFormTests : IDisposable
     }
 
     [Fact]
-    public void ColumnClicksSortAndReverse()
+    public void ColumnClicksSortAndReverseAndRowsCanBeAddedAfterwards()
     {
         ProxiesForm form = Ui.Start("127.0.0.1:3128:H", "127.0.0.1:1:H", "127.0.0.1:1080:S5");
         Ui.Call(form, "listViewProxies_ColumnClick", null, new ColumnClickEventArgs(2));
         Assert.Equal(new[] { "1", "1080", "3128" }, Ui.Column(form, 2));
         Ui.Call(form, "listViewProxies_ColumnClick", null, new ColumnClickEventArgs(2));
         Assert.Equal(new[] { "3128", "1080", "1" }, Ui.Column(form, 2));
+
+        string strList = Path.GetTempFileName() + ".txt";
+        File.WriteAllLines(strList, new[] { "10.0.0.1:80" });
+        Ui.Run(() => Ui.Call(form, "Add"), f => Fill((ProxyForm)f, "127.0.0.2", "8000", 1));
+        Ui.Run(() => Ui.Call(form, "Open"), null, strList);
+        Assert.Equal(5, Ui.Rows(form).Items.Count);
+        Assert.All(Ui.Rows(form).Items.Cast<ListViewItem>(), i => Assert.Equal(12, i.SubItems.Count));
+        Assert.False(form.IsDisposed);
     }
 
     [Fact]

@@ -32,11 +32,17 @@ namespace LiteHost
         }
 
         /// <summary>
-        /// Reads a text list, one "address:port" a line; lines that do not parse are skipped. A
-        /// missing file, such as a success-once list not yet written, loads nothing.
+        /// Reads a text list, one "address:port" a line; lines that do not parse are skipped. An
+        /// .xml file is read as Load reads it. A missing file, such as a success-once list not
+        /// yet written, loads nothing.
         /// </summary>
         public void Import(string strFile, bool bTrial, int nCount)
         {
+            if (Path.GetExtension(strFile).ToLower() == ".xml")
+            {
+                Load(strFile, bTrial, nCount);
+                return;
+            }
             if (!File.Exists(strFile))
                 return;
             int nAdded = 0;

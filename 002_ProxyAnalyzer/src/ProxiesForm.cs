@@ -807,6 +807,10 @@ namespace ProxyAnalyzer {
 				listViewProxies.Items.Count);
 			FillProxyList();
 			SuccessOnceFile = Settings.GetValue("Success once file", "SuccessOnceProxies.xml");
+			// The anonymity check chosen in Settings needs its listener from the start.
+			if (TestAnonymous) {
+				StartListen();
+			}
 		}
 
 		private void Naming() {
@@ -883,11 +887,11 @@ namespace ProxyAnalyzer {
 
 				// Reanalyze
 				try {
-					// The previous type is kept so that a check ending with Undefined restores it.
-					// The proxy is then queued again and retried later.
+					// A proxy that had a type before its check and ends with Undefined gets that type
+					// back and is queued again. A proxy with no type that fails ends failed.
 					ProxyItem.ProxyType ptLastTime = item.Type;
 					bStatus = item.ResolveType(TestAnonymous, ref strLog);
-					if (item.Type == ProxyItem.ProxyType.Undefined) {
+					if (item.Type == ProxyItem.ProxyType.Undefined && ptLastTime != ProxyItem.ProxyType.Undefined) {
 						item.Type = ptLastTime;
 						Monitor.Enter(VerifyQueue);
 						try {
@@ -1001,7 +1005,10 @@ namespace ProxyAnalyzer {
 		private void FillProxyList() {
 			// Sorting is turned off while rows are added, so new rows keep the order of ProxyList.
 			listViewProxies.Sorting = SortOrder.None;
+			listViewProxies.ListViewItemSorter = null;
 			foreach (ProxyItem item in ProxyList) {
+				// A proxy that already has its row keeps it; only new proxies get one.
+				if (item.Tag != null) continue;
 				ListViewItem itemNew = listViewProxies.Items.Add(item.IP, 0);
 				// Every row gets twelve columns in the order of the column headers. Code elsewhere
 				// indexes SubItems by these positions: 1 host, 6 location, 9 rank, 10 error, 11
@@ -1069,6 +1076,7 @@ namespace ProxyAnalyzer {
 			if (dlg.ShowDialog() == DialogResult.OK) {
 				// Add builds the same twelve-column row layout as FillProxyList, with the unknown
 				// fields left empty.
+				listViewProxies.ListViewItemSorter = null;
 				ListViewItem item = listViewProxies.Items.Add(dlg.textBoxAddress.Text, 0);
 				item.SubItems.Add("");
 				item.SubItems.Add(dlg.comboBoxPort.Text);
@@ -1110,6 +1118,8 @@ namespace ProxyAnalyzer {
 		private void Pause() {
 			timerAnalyze.Stop();
 			timerExport.Stop();
+			// No worker is suspended while it holds the list's lock, which Run takes next.
+			Monitor.Enter(listViewProxies);
 			for (int i = 0; i < ThreadCount; ++i) {
 				if ((threadNaming[i] == null) || (threadNaming[i].ThreadState == ThreadState.Running)) {
 					threadNaming[i].Suspend();
@@ -1120,6 +1130,7 @@ namespace ProxyAnalyzer {
 					threadsRun[i].Suspend();
 				}
 			}
+			Monitor.Exit(listViewProxies);
 			toolBarButtonPause.Enabled = false;
 			toolBarButtonStop.Enabled = false;
 			toolBarButtonContinue.Enabled = true;
@@ -1152,6 +1163,14 @@ namespace ProxyAnalyzer {
 			toolBarButtonStop.Enabled = false;
 			toolBarButtonPause.Enabled = false;
 			toolBarButtonContinue.Enabled = true;
+		}
+
+		private void StartListen() {
+			// At most one listener thread is started. Turning the anonymity test off stops it.
+			if (threadVerifyListen == null) {
+				threadVerifyListen = new Thread(new ThreadStart(VerifyListener));
+				threadVerifyListen.Start();
+			}
 		}
 
 		private void StopListen() {
@@ -1253,11 +1272,7 @@ namespace ProxyAnalyzer {
 			TestAnonymous = dlg.radioButtonTestAnonymous.Checked;
 			if (TestAnonymous) {
 				CheckAnonymousPort = Settings.GetValue("Check Anonymous Port", 8888);
-				// At most one listener thread is started. Turning the anonymity test off stops it.
-				if (threadVerifyListen == null) {
-					threadVerifyListen = new Thread(new ThreadStart(VerifyListener));
-					threadVerifyListen.Start();
-				}
+				StartListen();
 			}
 			else {
 				CheckNonAnonymousAddress = 
