@@ -184,10 +184,14 @@ public class ProxiesFormTests : IDisposable
     }
 
     [Fact]
-    public void AnonymityCheckChosenBeforeTheStartListensFromTheStart()
+    public void AnonymityCheckChosenBeforeTheStartListensFromTheStartAndRunAfterStopChecksAgain()
     {
         Settings.SetValue("Local address and port", true);
         ProxiesForm form = Ui.Start("127.0.0.1:3128:-", "127.0.0.1:1080:-");
+        Ui.Analyze(form);
+        Assert.Equal(new[] { "no", "yes" }, Ui.Column(form, 4));
+        Ui.Call(form, "Continue");
+        Ui.Call(form, "Stop");
         Ui.Analyze(form);
         Assert.Equal(new[] { "no", "yes" }, Ui.Column(form, 4));
     }

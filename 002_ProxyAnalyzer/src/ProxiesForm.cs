@@ -215,6 +215,7 @@ namespace ProxyAnalyzer {
 		}
 
 		private System.Threading.Thread threadVerifyListen = null;
+		private TcpListener listener = null;
 		bool Trial = false;
 
 		//
@@ -975,7 +976,6 @@ namespace ProxyAnalyzer {
 		private void VerifyListener() {
 
 			// Prepare
-			TcpListener listener;
 			try {
 				// The listener binds CheckAnonymousPort on all local addresses. If the bind fails,
 				// the user is told and the listener thread ends.
@@ -1104,6 +1104,10 @@ namespace ProxyAnalyzer {
 			StopThreads = false;
 			// Analyze fills the queues first; setting ThreadCount then starts or resumes the naming
 			// and verify workers, which end once their queue is empty.
+			// Stop ends the anonymity listener, so Run starts it again.
+			if (TestAnonymous) {
+				StartListen();
+			}
 			Analyze();
 			ThreadCount = Settings.GetValue("Threads count", 20);
 			UpdateMinuteCount = Settings.GetValue("Update minute count", 20);
@@ -1160,6 +1164,13 @@ namespace ProxyAnalyzer {
 					}
 				}
 			}
+			// Rows still marked queued (image 2) are in no queue now; they get the image of an
+			// unchecked row again, so that the next Run queues them.
+			foreach (ListViewItem item in listViewProxies.Items) {
+				if (item.ImageIndex == 2) {
+					item.ImageIndex = 0;
+				}
+			}
 			toolBarButtonStop.Enabled = false;
 			toolBarButtonPause.Enabled = false;
 			toolBarButtonContinue.Enabled = true;
@@ -1176,6 +1187,9 @@ namespace ProxyAnalyzer {
 		private void StopListen() {
 			if ((threadVerifyListen != null) && (threadVerifyListen.IsAlive)) {
 				threadVerifyListen.Abort();
+				// Once the thread has ended, its port is released.
+				threadVerifyListen.Join();
+				listener.Stop();
 			}
 			threadVerifyListen = null;
 		}
