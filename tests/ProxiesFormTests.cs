@@ -187,6 +187,7 @@ public class ProxiesFormTests : IDisposable
     public void AnonymityCheckChosenBeforeTheStartListensFromTheStartAndRunAfterStopChecksAgain()
     {
         Settings.SetValue("Local address and port", true);
+        Settings.SetValue("Threads count", 1);
         ProxiesForm form = Ui.Start("127.0.0.1:3128:-", "127.0.0.1:1080:-");
         Ui.Analyze(form);
         Assert.Equal(new[] { "no", "yes" }, Ui.Column(form, 4));

@@ -167,24 +167,24 @@ namespace ProxyAnalyzer {
 				try {
 					nThreadCount = value;
 					for (int i = 0; i < nThreadCount; ++i) {
-						// For each slot, a suspended worker is resumed. Otherwise a new worker is
-						// started in that slot.
-						if ((threadNaming[i] == null) || (threadNaming[i].ThreadState != ThreadState.Suspended)) {
+						// For each slot, a suspended worker, or one still asked to suspend, is
+						// resumed. Otherwise a new worker is started in that slot.
+						if ((threadNaming[i] == null) || ((threadNaming[i].ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) == 0)) {
 							threadNaming[i] = new Thread(new ThreadStart(Naming));
 							threadNaming[i].Name = i.ToString();
 							threadNaming[i].Start();
 						}
-						else if (threadNaming[i].ThreadState == ThreadState.Suspended) {
+						else {
 							threadNaming[i].Resume();
 						}
 					}
 					for (int i = 0; i < nThreadCount; ++i) {
-						if ((threadsRun[i] == null) || (threadsRun[i].ThreadState != ThreadState.Suspended)) {
+						if ((threadsRun[i] == null) || ((threadsRun[i].ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)) == 0)) {
 							threadsRun[i] = new Thread(new ThreadStart(VerifyProxyList));
 							threadsRun[i].Name = i.ToString();
 							threadsRun[i].Start();
 						}
-						else if (threadsRun[i].ThreadState == ThreadState.Suspended) {
+						else {
 							threadsRun[i].Resume();
 						}
 					}
@@ -1110,6 +1110,7 @@ namespace ProxyAnalyzer {
 			}
 			Analyze();
 			ThreadCount = Settings.GetValue("Threads count", 20);
+			ReleasePause();
 			UpdateMinuteCount = Settings.GetValue("Update minute count", 20);
 			AnalyzeMinuteCount = Settings.GetValue("Analyze minute count", 20);
 			Reanalyze = Settings.GetValue("Reanalyze", false);
@@ -1122,19 +1123,30 @@ namespace ProxyAnalyzer {
 		private void Pause() {
 			timerAnalyze.Stop();
 			timerExport.Stop();
-			// No worker is suspended while it holds the list's lock, which Run takes next.
+			// A worker stops at its next safe point after Suspend, which may come after it has
+			// taken the list's lock. Pause keeps that lock until Run or Stop, so no worker holds it
+			// while suspended.
 			Monitor.Enter(listViewProxies);
 			for (int i = 0; i < ThreadCount; ++i) {
 				if ((threadNaming[i] == null) || (threadNaming[i].ThreadState == ThreadState.Running)) {
-					threadNaming[i].Suspend();
+					try {
+						threadNaming[i].Suspend();
+					}
+					catch (ThreadStateException) {
+						// The worker ended after its state was read.
+					}
 				}
 			}
 			for (int i = 0; i < ThreadCount; ++i) {
 				if ((threadsRun[i] == null) || (threadsRun[i].ThreadState == ThreadState.Running)) {
-					threadsRun[i].Suspend();
+					try {
+						threadsRun[i].Suspend();
+					}
+					catch (ThreadStateException) {
+						// The worker ended after its state was read.
+					}
 				}
 			}
-			Monitor.Exit(listViewProxies);
 			toolBarButtonPause.Enabled = false;
 			toolBarButtonStop.Enabled = false;
 			toolBarButtonContinue.Enabled = true;
@@ -1142,6 +1154,7 @@ namespace ProxyAnalyzer {
 
 		private void Stop() {
 			StopThreads = true;
+			ReleasePause();
 			timerAnalyze.Stop();
 			timerExport.Stop();
 			// Both queues are emptied before the workers are aborted. That way no leftover work is
@@ -1174,6 +1187,13 @@ namespace ProxyAnalyzer {
 			toolBarButtonStop.Enabled = false;
 			toolBarButtonPause.Enabled = false;
 			toolBarButtonContinue.Enabled = true;
+		}
+
+		private void ReleasePause() {
+			// The list's lock that Pause kept is given back once the workers go on or end.
+			if (Monitor.IsEntered(listViewProxies)) {
+				Monitor.Exit(listViewProxies);
+			}
 		}
 
 		private void StartListen() {
