@@ -65,6 +65,13 @@ public class LiteHostTests
         socket.sock.Send(Encoding.ASCII.GetBytes("GET / HTTP/1.0\r\n\r\n"));
         string reply = new StreamReader(new NetworkStream(socket.sock)).ReadToEnd();
         Assert.Contains("ProxyWizard check page", reply);
+
+        // A chain of one proxy dials it.
+        ProxySocket single = new ProxySocket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        single.ProxyChain = new ProxyList { chain[1] };
+        log = "";
+        single.Connect("127.0.0.1", 8080, ref log);
+        Assert.True(single.sock.Connected, log);
     }
 
     [Fact]
@@ -93,6 +100,8 @@ public class LiteHostTests
         socket.failChain.Add(chain[0]);
         socket.successChain.Add(chain[1]);
         Assert.Equal("c", socket.GetNextProxy(ref i).IP);
+        chain.anonymousUse = ProxyList.AnonymousUse.NonanonymousOnly;
+        Assert.Null(socket.GetNextProxy(ref i));
         socket.successChain.Add(chain[2]);
         Assert.Null(socket.GetNextProxy(ref i));
     }

@@ -191,6 +191,9 @@ public class ProxiesFormTests : IDisposable
         ProxiesForm form = Ui.Start("127.0.0.1:3128:-", "127.0.0.1:1080:-");
         Ui.Analyze(form);
         Assert.Equal(new[] { "no", "yes" }, Ui.Column(form, 4));
+        // The listener sends the caller's address and ends the connection.
+        TcpClient client = new TcpClient("127.0.0.1", 8888) { ReceiveTimeout = 5000 };
+        Assert.Equal("127.0.0.1", new StreamReader(client.GetStream()).ReadToEnd());
         Ui.Call(form, "Continue");
         Ui.Call(form, "Stop");
         Ui.Analyze(form);

@@ -65,13 +65,14 @@ namespace LiteHost
             while (true)
             {
                 successChain.Clear();
-                // Each pass starts a fresh IPv4 TCP socket, because a failed hop leaves the old
-                // socket in an unknown tunnel state.
+                // Each pass closes the old socket and starts a fresh IPv4 TCP socket, because a
+                // failed hop leaves the old socket in an unknown tunnel state.
+                sock.Close();
                 sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
-                // Stops retrying once all but one chain entry have been tried; with 5 proxies, 4
-                // tried (failed or connected) ends Connect without a connection.
-                if (proxyChain != null && failChain.Count + successChain.Count >= proxyChain.Count - 1)
+                // Stops retrying once every chain entry has failed; with 5 proxies, 5 failed ends
+                // Connect without a connection.
+                if (proxyChain != null && failChain.Count + successChain.Count >= proxyChain.Count)
                     return;
 
                 // A single Proxy is used once as the first hop; after that, hops come only from
@@ -208,9 +209,9 @@ namespace LiteHost
 
             if (proxyChain.nextProxy == ProxyList.NextProxy.Next)
             {
-                // Skips failed, HTTP (if IgnoreHTTP) and wrongly anonymous proxies; the scan stops
-                // before the last entry.
-                while (nIndex < proxyChain.Count - 1)
+                // Skips failed, HTTP (if IgnoreHTTP) and wrongly anonymous proxies, up to the end
+                // of the chain.
+                while (nIndex < proxyChain.Count)
                 {
                     ProxyItem proxy = proxyChain[nIndex];
                     if (!(failChain.IndexOf(proxy) != -1 ||
@@ -228,25 +229,30 @@ namespace LiteHost
             }
             else if (proxyChain.nextProxy == ProxyList.NextProxy.Random)
             {
-                // Random mode returns null once every entry is in successChain or failChain.
-                if (failChain.Count + successChain.Count == proxyChain.Count)
-                    return null;
-
                 // A new Random per call is seeded from the clock, so fast calls can repeat the
                 // same pick.
                 Random rand = new Random();
                 ProxyItem proxy;
+                ProxyList filtered = new ProxyList();
 
                 do
                 {
+                    // Random mode returns null once every entry is in successChain or failChain,
+                    // or fails the filters.
+                    if (failChain.Count + successChain.Count + filtered.Count == proxyChain.Count)
+                        return null;
+
                     proxy = proxyChain[rand.Next(proxyChain.Count)];
-                    // A proxy that fails the filters is rejected only if it is also already in a
-                    // chain; otherwise the loop ends and it is returned.
+                    // A proxy that fails the filters is set aside and another one is picked.
                     if ((proxyChain.anonymousUse == ProxyList.AnonymousUse.AnonymousOnly && proxy.Anonymous == false) ||
                          (proxyChain.anonymousUse == ProxyList.AnonymousUse.NonanonymousOnly && proxy.Anonymous == true) ||
                          (proxyChain.IgnoreHTTP == true && proxy.Type == ProxyItem.ProxyType.HTTP))
+                    {
+                        if (successChain.IndexOf(proxy) == -1 && failChain.IndexOf(proxy) == -1 && filtered.IndexOf(proxy) == -1)
+                            filtered.Add(proxy);
                         continue;
-                } while (successChain.IndexOf(proxy) != -1 || failChain.IndexOf(proxy) != -1);
+                    }
+                } while (successChain.IndexOf(proxy) != -1 || failChain.IndexOf(proxy) != -1 || filtered.IndexOf(proxy) != -1);
                 return proxy;
             }
             else if (proxyChain.nextProxy == ProxyList.NextProxy.Speed)

@@ -140,7 +140,7 @@ namespace ProxyAnalyzer {
 		private int UpdateMinuteCount {
 			get { return nUpdateMinuteCount; }
 			set {
-				bool bStared = (nAnalyzeMinuteCount != value) && timerExport.Enabled;
+				bool bStared = (nUpdateMinuteCount != value) && timerExport.Enabled;
 				if (bStared) {
 					timerExport.Stop();
 				}
@@ -941,13 +941,12 @@ namespace ProxyAnalyzer {
 		  string strLog) {
 			
 			// ImageIndex encodes the row state: 0 means working, 1 means failed, 2 means queued
-			// for checking. The branch on 1 adjusts FailCount for a row that was already marked
-			// failed.
+			// for checking. The branch on 1 leaves FailCount as it is for a row that was already
+			// counted failed.
 			if (bStatus) { 
 				++SuccessCount;
 			}
 			else if (item.ImageIndex == 1) {
-				--FailCount;
 			}
 			else {
 				++FailCount;
@@ -990,14 +989,16 @@ namespace ProxyAnalyzer {
 
 			// Wait for incoming connections
 			while (true) {
-				// Each accepted connection gets the caller's IP address, sent back as ASCII text.
-				// The anonymity test uses this reply to see which address a proxy exposes.
+				// Each accepted connection gets the caller's IP address, sent back as ASCII text,
+				// and is then closed. The anonymity test uses this reply to see which address a
+				// proxy exposes.
 				Socket socket = listener.AcceptSocket();
 
 				string strAddress = ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
 				byte[] buff = Encoding.ASCII.GetBytes(strAddress);
 				
 				socket.Send(buff, 0, buff.Length, 0);
+				socket.Close();
 			}
 
 		}
@@ -1333,6 +1334,7 @@ namespace ProxyAnalyzer {
 			Monitor.Enter(listViewProxies);
 			int nSuccessCount = 0; 
 			int nFailCount = 0;
+			string strError = null;
 
 			try {
 				// Rows are sorted by rank, highest first, before export. This makes the first rows
@@ -1342,31 +1344,31 @@ namespace ProxyAnalyzer {
 				hcSorter.SortColIndex = 9;
 				listViewProxies.ListViewItemSorter = hcSorter;
 
-				FileStream fs = File.Open(
-					ExportFile, FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
-				StreamWriter writer = new StreamWriter(fs);
-				for (int i = 0; i < listViewProxies.Items.Count; ++i) {
-					ListViewItem item = listViewProxies.Items[i];
-					if (item.ImageIndex == 0) {
-						ProxyItem proxy = (ProxyItem)item.Tag;
-						// The limit is based on row position, counting all rows. Only working rows
-						// that fall within the first UpdateProxyCount rows are written.
-						if (i < UpdateProxyCount) {
-							writer.WriteLine(proxy.ToString());
+				// The file is closed even when writing fails.
+				using (FileStream fs = File.Open(
+					ExportFile, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+				using (StreamWriter writer = new StreamWriter(fs)) {
+					for (int i = 0; i < listViewProxies.Items.Count; ++i) {
+						ListViewItem item = listViewProxies.Items[i];
+						if (item.ImageIndex == 0) {
+							ProxyItem proxy = (ProxyItem)item.Tag;
+							// The limit is based on row position, counting all rows. Only working rows
+							// that fall within the first UpdateProxyCount rows are written.
+							if (i < UpdateProxyCount) {
+								writer.WriteLine(proxy.ToString());
+							}
+							// A return of -1 means the proxy is not yet in the list. The success-once
+							// list only grows, so a proxy that ever worked is kept.
+							if (ProxyListSuccessOnce.Find(proxy) == -1) {
+								ProxyListSuccessOnce.Add(proxy);
+							}
+							++nSuccessCount;
 						}
-						// A return of -1 means the proxy is not yet in the list. The success-once
-						// list only grows, so a proxy that ever worked is kept.
-						if (ProxyListSuccessOnce.Find(proxy) == -1) {
-							ProxyListSuccessOnce.Add(proxy);
+						else if (item.ImageIndex == 1) {
+							++nFailCount;
 						}
-						++nSuccessCount;
-					}
-					else if (item.ImageIndex == 1) {
-						++nFailCount;
 					}
 				}
-				writer.Close();
-				fs.Close();
 				if (Path.GetExtension(SuccessOnceFile).ToLower() == ".xml") {
 					ProxyListSuccessOnce.Save(SuccessOnceFile);
 				}
@@ -1374,9 +1376,14 @@ namespace ProxyAnalyzer {
 					ProxyListSuccessOnce.Export(SuccessOnceFile);
 				}
 			}
-			catch (Exception) {
+			catch (Exception ex) {
+				strError = ex.Message;
 			}
 			Monitor.Exit(listViewProxies);
+			// A list that could not be written is reported once the lock is released.
+			if (strError != null) {
+				MessageBox.Show(strError, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+			}
 			// The counters are set after the lock is released. Their setters update the status bar
 			// panels.
 			SuccessCount = nSuccessCount;
