@@ -59,7 +59,7 @@ namespace LiteHost
             if (proxyChain != null) 
                 proxyChain.Modified = true;
 
-            bool flag = false;
+            bool bTargetConnected = false;
             failChain.Clear();
 
             while (true)
@@ -77,18 +77,18 @@ namespace LiteHost
 
                 // A single Proxy is used once as the first hop; after that, hops come only from
                 // the chain.
-                bool flag1 = (Proxy != null);
+                bool bUseProxy = (Proxy != null);
                 ProxyItem proxy = Proxy;
                 bool bHTTPtunnel = false;
                 bool bRestart = false;
 
-                for (int i = 0; flag1 || proxyChain != null && (proxy = GetNextProxy(ref i)) != null; )
+                for (int i = 0; bUseProxy || proxyChain != null && (proxy = GetNextProxy(ref i)) != null; )
                 {
                     try
                     {
                         if (!sock.Connected)
                         {
-                            flag1 = false;
+                            bUseProxy = false;
 
                             long address = DnsCache.Resolve(proxy.IP).AddressList[0].Address;
 
@@ -121,7 +121,7 @@ namespace LiteHost
                                     bRestart = true;
                                     break;
                                 }
-                                flag = true;
+                                bTargetConnected = true;
                                 break;
                             }
 
@@ -178,7 +178,7 @@ namespace LiteHost
                 if (sock.Connected)
                 {
                     // HTTP Tunnel
-                    if (flag == false)
+                    if (bTargetConnected == false)
                         if (!(successChain[successChain.Count - 1]).Command(1, ref bHTTPtunnel, this, strIP, nPort, ref strLog))
                         {
                             failChain.Add(successChain[successChain.Count - 1]);

@@ -25,18 +25,18 @@ namespace ProxyAnalyzer
 				int intB = int.Parse(b);
 				if(SortColIndex==5 || SortColIndex==9)
 				{
-					bool zeroIsSmall = (SortColIndex == 5);
+					bool zeroSortsLast = (SortColIndex == 5);
 					// Flagged rows, and zeros in column 5, go to the end in both directions:
 					// int.MaxValue sorts last going up, and -1 sorts last going down.
 					if(Ascending)
 					{
-						if(zeroIsSmall && intA == 0 || item_a.ImageIndex != 0) intA = int.MaxValue;
-						if(zeroIsSmall && intB == 0 || item_b.ImageIndex != 0) intB = int.MaxValue;
+						if(zeroSortsLast && intA == 0 || item_a.ImageIndex != 0) intA = int.MaxValue;
+						if(zeroSortsLast && intB == 0 || item_b.ImageIndex != 0) intB = int.MaxValue;
 					}
 					else
 					{
-						if(zeroIsSmall && intA == 0 || item_a.ImageIndex != 0) intA = -1;
-						if(zeroIsSmall && intB == 0 || item_b.ImageIndex != 0) intB = -1;
+						if(zeroSortsLast && intA == 0 || item_a.ImageIndex != 0) intA = -1;
+						if(zeroSortsLast && intB == 0 || item_b.ImageIndex != 0) intB = -1;
 					}
 				}
 				if(intA==intB) return 0;

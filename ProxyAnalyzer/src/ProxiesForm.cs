@@ -140,8 +140,8 @@ namespace ProxyAnalyzer {
 		private int UpdateMinuteCount {
 			get { return nUpdateMinuteCount; }
 			set {
-				bool bStared = (nUpdateMinuteCount != value) && timerExport.Enabled;
-				if (bStared) {
+				bool bStarted = (nUpdateMinuteCount != value) && timerExport.Enabled;
+				if (bStarted) {
 					timerExport.Stop();
 				}
 
@@ -150,7 +150,7 @@ namespace ProxyAnalyzer {
 				// AnalyzeMinuteCount.
 				timerExport.Interval = nUpdateMinuteCount * 1000 * 60;
 
-				if (bStared) {
+				if (bStarted) {
 					timerExport.Start();
 				}
 			}
@@ -997,7 +997,7 @@ namespace ProxyAnalyzer {
 				string strAddress = ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
 				byte[] buff = Encoding.ASCII.GetBytes(strAddress);
 				
-				socket.Send(buff, 0, buff.Length, 0);
+				socket.Send(buff, 0, buff.Length, SocketFlags.None);
 				socket.Close();
 			}
 
