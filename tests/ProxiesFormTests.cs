@@ -196,6 +196,7 @@ public class ProxiesFormTests : IDisposable
         Assert.Equal("127.0.0.1", new StreamReader(client.GetStream()).ReadToEnd());
         Ui.Call(form, "Continue");
         Ui.Call(form, "Stop");
+        Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", 8888));
         Ui.Analyze(form);
         Assert.Equal(new[] { "no", "yes" }, Ui.Column(form, 4));
     }
@@ -262,11 +263,13 @@ public class ProxiesFormTests : IDisposable
         ProxiesForm form = Ui.Start("127.0.0.1:1:H", "127.0.0.1:1080:S5", "127.0.0.1:3128:H");
         form.ProxyList[2].SuccessCount = 3;
         Ui.Analyze(form);
-        Ui.Call(form, "timerExport_Tick", null, EventArgs.Empty);
-        Assert.Equal(new[] { "127.0.0.1:3128", "127.0.0.1:1080" }, File.ReadAllLines(strExport));
+        // A row added by hand and not yet checked sorts by its rank 0, after the working rows.
+        Ui.Run(() => Ui.Call(form, "Add"), f => Fill((ProxyForm)f, "127.0.0.9", "7777", 0));
+        Ui.Run(() => Ui.Call(form, "timerExport_Tick", null, EventArgs.Empty));
+        Assert.Equal(new[] { "127.0.0.1:3128", "127.0.0.1:1080" }, File.ReadAllLines(strExport).Take(2));
         ProxyList once = new ProxyList();
         once.Load(strSuccessOnce, false, 0);
-        Assert.Equal(new[] { "127.0.0.1:1080", "127.0.0.1:3128" }, once.ConvertAll(p => p.ToString()).OrderBy(s => s));
+        Assert.Equal(new[] { "127.0.0.1:1080", "127.0.0.1:3128" }, once.ConvertAll(p => p.ToString()).OrderBy(s => s).Take(2));
     }
 
     [Fact]

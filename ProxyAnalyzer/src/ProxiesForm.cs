@@ -991,8 +991,15 @@ namespace ProxyAnalyzer {
 			while (true) {
 				// Each accepted connection gets the caller's IP address, sent back as ASCII text,
 				// and is then closed. The anonymity test uses this reply to see which address a
-				// proxy exposes.
-				Socket socket = listener.AcceptSocket();
+				// proxy exposes. Once StopListen stops the listener, the wait ends with an
+				// exception, and the thread ends.
+				Socket socket;
+				try {
+					socket = listener.AcceptSocket();
+				}
+				catch (Exception) {
+					return;
+				}
 
 				string strAddress = ((IPEndPoint)socket.RemoteEndPoint).Address.ToString();
 				byte[] buff = Encoding.ASCII.GetBytes(strAddress);
@@ -1075,8 +1082,8 @@ namespace ProxyAnalyzer {
 		private void Add() {
 			ProxyForm dlg = new ProxyForm();
 			if (dlg.ShowDialog() == DialogResult.OK) {
-				// Add builds the same twelve-column row layout as FillProxyList, with the unknown
-				// fields left empty.
+				// Add builds the same twelve-column row layout as FillProxyList: speed, counts and
+				// rank read 0, as for a new proxy, and the other unknown fields are left empty.
 				listViewProxies.ListViewItemSorter = null;
 				ListViewItem item = listViewProxies.Items.Add(dlg.textBoxAddress.Text, 0);
 				item.SubItems.Add("");
@@ -1084,11 +1091,11 @@ namespace ProxyAnalyzer {
 				string[] strType = { "-", "H", "S4", "S5" };
 				item.SubItems.Add(strType[dlg.comboBoxType.SelectedIndex]);
 				item.SubItems.Add("");
+				item.SubItems.Add("0"); // Speed
 				item.SubItems.Add("");
-				item.SubItems.Add("");
-				item.SubItems.Add("");
-				item.SubItems.Add("");
-				item.SubItems.Add("");
+				item.SubItems.Add("0"); // Success count
+				item.SubItems.Add("0"); // Fail count
+				item.SubItems.Add("0"); // Rank
 				item.SubItems.Add("");
 				item.SubItems.Add("");
 				ProxyItem proxy = new ProxyItem();    // New proxy
@@ -1208,9 +1215,10 @@ namespace ProxyAnalyzer {
 		private void StopListen() {
 			if ((threadVerifyListen != null) && (threadVerifyListen.IsAlive)) {
 				threadVerifyListen.Abort();
-				// Once the thread has ended, its port is released.
-				threadVerifyListen.Join();
+				// Abort does not always end a waiting AcceptSocket; stopping the listener does,
+				// and releases its port, so the Join returns.
 				listener.Stop();
+				threadVerifyListen.Join();
 			}
 			threadVerifyListen = null;
 		}
