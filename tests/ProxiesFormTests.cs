@@ -263,13 +263,14 @@ public class ProxiesFormTests : IDisposable
         ProxiesForm form = Ui.Start("127.0.0.1:1:H", "127.0.0.1:1080:S5", "127.0.0.1:3128:H");
         form.ProxyList[2].SuccessCount = 3;
         Ui.Analyze(form);
-        // A row added by hand and not yet checked sorts by its rank 0, after the working rows.
+        // A row added by hand and not yet checked has the image of a working row and sorts by
+        // its rank 0, after the checked working rows.
         Ui.Run(() => Ui.Call(form, "Add"), f => Fill((ProxyForm)f, "127.0.0.9", "7777", 0));
         Ui.Run(() => Ui.Call(form, "timerExport_Tick", null, EventArgs.Empty));
-        Assert.Equal(new[] { "127.0.0.1:3128", "127.0.0.1:1080" }, File.ReadAllLines(strExport).Take(2));
+        Assert.Equal(new[] { "127.0.0.1:3128", "127.0.0.1:1080", "127.0.0.9:7777" }, File.ReadAllLines(strExport));
         ProxyList once = new ProxyList();
         once.Load(strSuccessOnce, false, 0);
-        Assert.Equal(new[] { "127.0.0.1:1080", "127.0.0.1:3128" }, once.ConvertAll(p => p.ToString()).OrderBy(s => s).Take(2));
+        Assert.Equal(new[] { "127.0.0.1:1080", "127.0.0.1:3128", "127.0.0.9:7777" }, once.ConvertAll(p => p.ToString()).OrderBy(s => s));
     }
 
     [Fact]
