@@ -216,6 +216,7 @@ namespace ProxyAnalyzer {
 
 		private System.Threading.Thread threadVerifyListen = null;
 		private TcpListener listener = null;
+		private AutoResetEvent listenerBound = new AutoResetEvent(false);
 		bool Trial = false;
 
 		//
@@ -837,25 +838,28 @@ namespace ProxyAnalyzer {
 
 				IPHostEntry HostEntry = DnsCache.Resolve(itemNaming.Text);
 					
+				// Only the form's thread may change its controls, so the cells are handed to it.
 				Monitor.Enter(listViewProxies);
-				try {
-					itemNaming.SubItems[1].Text =HostEntry.HostName;
+				BeginInvoke((MethodInvoker)delegate {
+					try {
+						itemNaming.SubItems[1].Text =HostEntry.HostName;
 
-					string strDomain = Path.GetExtension(HostEntry.HostName);
-					string strCountry = strDomain.TrimStart('.');
-					// Reset domain names first, as they occupy all country codes
-					if (strCountry.ToLower() == "com") {
-						itemNaming.SubItems[6].Text = "Commercial";
+						string strDomain = Path.GetExtension(HostEntry.HostName);
+						string strCountry = strDomain.TrimStart('.');
+						// Reset domain names first, as they occupy all country codes
+						if (strCountry.ToLower() == "com") {
+							itemNaming.SubItems[6].Text = "Commercial";
+						}
+						else if (strCountry.ToLower() == "net") {
+							itemNaming.SubItems[6].Text = "Network";
+						}
+						else {
+							itemNaming.SubItems[6].Text = Countries.GetCountry(strCountry);
+						}
 					}
-					else if (strCountry.ToLower() == "net") {
-						itemNaming.SubItems[6].Text = "Network";
+					catch (Exception) {
 					}
-					else {
-						itemNaming.SubItems[6].Text = Countries.GetCountry(strCountry);
-					}
-				}
-				catch (Exception) {
-				}
+				});
 				Monitor.Exit(listViewProxies);
 			}
 		}
@@ -908,15 +912,17 @@ namespace ProxyAnalyzer {
 				catch (Exception ex) {
 					// Column 10 is the Error column. It shows the exception text from the check.
 					Monitor.Enter(listViewProxies);
-					((ListViewItem)item.Tag).SubItems[10].Text = ex.Message;
+					BeginInvoke((MethodInvoker)delegate { ((ListViewItem)item.Tag).SubItems[10].Text = ex.Message; });
 					Monitor.Exit(listViewProxies);
 				}
 
-				// Row updates from all workers run under the listViewProxies monitor. The export
-				// timer and column sorting take the same lock.
+				// Row updates from all workers are handed, each in one piece, to the form's thread,
+				// the only one that may change its controls. The handover runs under the
+				// listViewProxies monitor, which Pause, the export timer and column sorting take too;
+				// BeginInvoke does not wait, so no worker waits for the form while it holds the lock.
 				Monitor.Enter(listViewProxies);
 				try {
-					ProxyListVerify((ListViewItem)item.Tag, item, bStatus, strLog);
+					BeginInvoke((MethodInvoker)delegate { ProxyListVerify((ListViewItem)item.Tag, item, bStatus, strLog); });
 				}
 				catch (Exception) {
 					Monitor.Exit(listViewProxies);
@@ -925,12 +931,14 @@ namespace ProxyAnalyzer {
 				Monitor.Exit(listViewProxies);
 			}
 			
-			// When the queue has drained, the worker leaving the loop restores the toolbar to its
-			// idle state.
+			// When the queue has drained, the worker leaving the loop has the form's thread restore
+			// the toolbar to its idle state.
 			if (VerifyQueue.Count == 0) {
-				toolBarButtonPause.Enabled = false;
-				toolBarButtonStop.Enabled = false;
-				toolBarButtonContinue.Enabled = true;
+				BeginInvoke((MethodInvoker)delegate {
+					toolBarButtonPause.Enabled = false;
+					toolBarButtonStop.Enabled = false;
+					toolBarButtonContinue.Enabled = true;
+				});
 			}
 		}
 
@@ -982,10 +990,12 @@ namespace ProxyAnalyzer {
 				listener.Start();
 			}
 			catch (Exception e) {
+				listenerBound.Set();
 				MessageBox.Show(e.Message + "\r\n\r\nMay be another version of the application in the memory!",
 					this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return;
 			}
+			listenerBound.Set();
 
 			// Wait for incoming connections
 			while (true) {
@@ -1206,9 +1216,12 @@ namespace ProxyAnalyzer {
 
 		private void StartListen() {
 			// At most one listener thread is started. Turning the anonymity test off stops it.
+			// StartListen returns once the listener is bound or its bind has failed, so no check
+			// reaches the port before it listens.
 			if (threadVerifyListen == null) {
 				threadVerifyListen = new Thread(new ThreadStart(VerifyListener));
 				threadVerifyListen.Start();
+				listenerBound.WaitOne();
 			}
 		}
 
@@ -1402,8 +1415,8 @@ namespace ProxyAnalyzer {
 			object sender, System.Windows.Forms.ColumnClickEventArgs e) {
 
 
-			// Sorting changes row order, so it takes the same lock the workers use when updating
-			// rows.
+			// Sorting changes row order, so it takes the same lock the workers take when they hand
+			// over row updates.
 			Monitor.Enter(listViewProxies);
 			try {
 				HeaderCompare hcSorter = new HeaderCompare();
